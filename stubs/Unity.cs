@@ -22,7 +22,7 @@ namespace UnityEngine
     public static class Time
     {
         private static readonly Stopwatch Clock = Stopwatch.StartNew();
-        public static float unscaledTime => (float)Clock.Elapsed.TotalSeconds;
+        public static float unscaledTime { get { return (float)Clock.Elapsed.TotalSeconds; } }
     }
 }
 

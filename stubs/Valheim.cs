@@ -1,7 +1,6 @@
 // Stand-in for Valheim, the game (a host, not rebuilt): only the members the plugin calls.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
@@ -47,13 +46,17 @@ public class ItemDrop
         {
             SharedData shared = item.m_shared;
             int levels = qualityLevel - 1;
-            StringBuilder text = new StringBuilder();
-            text.Append("$item_durability: <color=orange>" + (shared.m_maxDurability + shared.m_durabilityPerLevel * levels) + "</color>\n");
-            if (shared.m_armor > 0) text.Append("$item_armor: <color=orange>" + (shared.m_armor + shared.m_armorPerLevel * levels) + "</color>\n");
-            else if (shared.m_blockPower > 0) text.Append("$item_blockarmor: <color=orange>" + (shared.m_blockPower + shared.m_blockPowerPerLevel * levels) + "</color>\n");
-            if (shared.m_slash > 0) text.Append("$inventory_slash: <color=orange>" + (shared.m_slash + shared.m_slashPerLevel * levels) + "</color>\n");
-            text.Append("$item_weight: <color=orange>" + shared.m_weight + "</color>");
-            return text.ToString();
+            List<string> lines = new List<string> { Line("$item_durability", shared.m_maxDurability + shared.m_durabilityPerLevel * levels) };
+            if (shared.m_armor > 0) lines.Add(Line("$item_armor", shared.m_armor + shared.m_armorPerLevel * levels));
+            else if (shared.m_blockPower > 0) lines.Add(Line("$item_blockarmor", shared.m_blockPower + shared.m_blockPowerPerLevel * levels));
+            if (shared.m_slash > 0) lines.Add(Line("$inventory_slash", shared.m_slash + shared.m_slashPerLevel * levels));
+            lines.Add(Line("$item_weight", shared.m_weight));
+            return string.Join("\n", lines);
+        }
+
+        private static string Line(string token, float value)
+        {
+            return token + ": <color=orange>" + value + "</color>";
         }
     }
 }
