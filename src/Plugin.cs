@@ -159,13 +159,14 @@ namespace SimpleUpgradePreview
                 string clean = Tags.Replace(lines[i], "").Trim();
                 int split = clean.IndexOf(':');
                 if (split < 0) continue;
-                string label = clean.Substring(0, split).Trim(), a, b, observedValue;
-                if (!before.TryGetValue(label, out a) || a == null || !after.TryGetValue(label, out b) || b == null
-                    || !observed.TryGetValue(label, out observedValue) || observedValue == null) continue;
-                Match m1 = Number.Match(a), m2 = Number.Match(b);
-                if (!m1.Success || !m2.Success || a == b) continue;
-                string suffix = b.Substring(m2.Length);
-                lines[i] = label + ": <color=#BBBBBB>" + m1.Value + "</color> → <color=#FFD966>" + m2.Value + "</color>" + suffix;
+                string label = clean.Substring(0, split).Trim(), beforeValue, afterValue, observedValue;
+                if (!before.TryGetValue(label, out beforeValue) || beforeValue == null || !after.TryGetValue(label, out afterValue)
+                    || afterValue == null || !observed.TryGetValue(label, out observedValue) || observedValue == null) continue;
+                Match beforeNumber = Number.Match(beforeValue), afterNumber = Number.Match(afterValue);
+                if (!beforeNumber.Success || !afterNumber.Success || beforeValue == afterValue) continue;
+                string suffix = afterValue.Substring(afterNumber.Length);
+                lines[i] = label + ": <color=#BBBBBB>" + beforeNumber.Value + "</color> → <color=#FFD966>" + afterNumber.Value
+                    + "</color>" + suffix;
             }
             return string.Join("\n", lines);
         }
